@@ -100,17 +100,15 @@ namespace MIMIC
                     }
                     else
                     {
-                        // The table row is { path, name, offset, size }, so index 2 holds the
-                        // offset and index 3 the size.
-                        iMimicSize = int.Parse(asFile[2]);
-                        iMimicOffset = int.Parse(asFile[3]);
+                        // The table row is { path, name, offset, size }.
+                        iMimicOffset = int.Parse(asFile[2]);
+                        iMimicSize = int.Parse(asFile[3]);
                     }
                 }
             }
 
             StreamReader reader = new StreamReader(Path.Combine(sTempDirectory, Path.GetFileNameWithoutExtension(sARFile) + ".bin"));
-            // The seek position is iMimicSize, which receives column 2 of the table row.
-            reader.BaseStream.Seek(iMimicSize, SeekOrigin.Begin);
+            reader.BaseStream.Seek(iMimicOffset, SeekOrigin.Begin);
             this.SetData(reader.BaseStream);
             reader.Close();
             // Cleanup failures are swallowed so that a locked temp file cannot hide a decode that
