@@ -34,14 +34,19 @@ namespace MIMIC
             m_iUpperLeftX = upperLeftX;
             m_iUpperLeftY = upperLeftY;
 
-            // the icons cover the pixels inside the objects' rectangles
+            // each object's frame { left, top, right, bottom } lies just outside its open icon,
+            // and the icons cover the pixels inside the frames
+            ArrayList aFrames = new ArrayList();
             bool[,] aCovered = new bool[width, height];
             foreach (MIMICObject oObject in objects)
             {
                 MIMICIcon icon = FindIcon(icons, oObject.m_byOpenIcon);
-                for (int x = oObject.m_ui16PlaceX; x < oObject.m_ui16PlaceX + icon.m_byWidth && x < width; x++)
+                int[] aFrame = { oObject.m_ui16PlaceX - 1, oObject.m_ui16PlaceY - 1,
+                                 oObject.m_ui16PlaceX + icon.m_byWidth, oObject.m_ui16PlaceY + icon.m_byHeight };
+                aFrames.Add(aFrame);
+                for (int x = aFrame[0] + 1; x < aFrame[2] && x < width; x++)
                 {
-                    for (int y = oObject.m_ui16PlaceY; y < oObject.m_ui16PlaceY + icon.m_byHeight && y < height; y++)
+                    for (int y = aFrame[1] + 1; y < aFrame[3] && y < height; y++)
                     {
                         aCovered[x, y] = true;
                     }
@@ -65,19 +70,16 @@ namespace MIMIC
             }
 
             m_aComponentTargets = new object[iComponents + 1];
-            foreach (MIMICObject oObject in objects)
+            for (int i = 0; i < objects.Count; i++)
             {
-                MIMICIcon icon = FindIcon(icons, oObject.m_byOpenIcon);
-                int iLeft = oObject.m_ui16PlaceX - 1;
-                int iTop = oObject.m_ui16PlaceY - 1;
-                int iRight = oObject.m_ui16PlaceX + icon.m_byWidth;
-                int iBottom = oObject.m_ui16PlaceY + icon.m_byHeight;
+                MIMICObject oObject = (MIMICObject)objects[i];
+                int[] aFrame = (int[])aFrames[i];
                 ArrayList aTouched = new ArrayList();
-                for (int y = iTop; y <= iBottom; y++)
+                for (int y = aFrame[1]; y <= aFrame[3]; y++)
                 {
-                    for (int x = iLeft; x <= iRight; x++)
+                    for (int x = aFrame[0]; x <= aFrame[2]; x++)
                     {
-                        bool bOnFrame = (y == iTop || y == iBottom || x == iLeft || x == iRight);
+                        bool bOnFrame = (y == aFrame[1] || y == aFrame[3] || x == aFrame[0] || x == aFrame[2]);
                         if (!bOnFrame || x < 0 || y < 0 || x >= width || y >= height)
                         {
                             continue;
