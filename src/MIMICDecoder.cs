@@ -79,52 +79,64 @@ namespace MIMIC
                 Exception ex = new Exception("Couldn't unpack ar file");
                 throw ex;
             }
-            this.ReadARFileReferences(Path.Combine(sTempDirectory, Path.GetFileName(sARFile)), sObjectTypeName, ref arFilesTable);
-            if (arFilesTable.Count == 0)
+            try
             {
-                Exception ex = new Exception("Ar file doesn't contain files");
-                throw ex;
-            }
-
-            // Only the first mimic.bin entry counts; a later duplicate ends the scan.
-            int iMimicSize = 0;
-            int iMimicOffset = 0;
-            foreach (string[] asFile in arFilesTable)
-            {
-                if (asFile[1].ToLower() == "mimic.bin")
+                this.ReadARFileReferences(Path.Combine(sTempDirectory, Path.GetFileName(sARFile)), sObjectTypeName, ref arFilesTable);
+                if (arFilesTable.Count == 0)
                 {
-                    // take the first mimic-bin
-                    if (iMimicSize != 0)
+                    Exception ex = new Exception("Ar file doesn't contain files");
+                    throw ex;
+                }
+
+                // Only the first mimic.bin entry counts; a later duplicate ends the scan.
+                int iMimicSize = 0;
+                int iMimicOffset = 0;
+                foreach (string[] asFile in arFilesTable)
+                {
+                    if (asFile[1].ToLower() == "mimic.bin")
                     {
-                        break;
+                        // take the first mimic-bin
+                        if (iMimicSize != 0)
+                        {
+                            break;
+                        }
+                        else
+                        {
+                            // The table row is { path, name, offset, size }.
+                            iMimicOffset = int.Parse(asFile[2]);
+                            iMimicSize = int.Parse(asFile[3]);
+                        }
+                    }
+                }
+
+                StreamReader reader = new StreamReader(Path.Combine(sTempDirectory, Path.GetFileNameWithoutExtension(sARFile) + ".bin"));
+                try
+                {
+                    reader.BaseStream.Seek(iMimicOffset, SeekOrigin.Begin);
+                    this.SetData(reader.BaseStream);
+                }
+                finally
+                {
+                    reader.Close();
+                }
+            }
+            finally
+            {
+                // Cleanup failures are swallowed so that a locked temp file cannot hide a decode that
+                // succeeded.
+                try
+                {
+                    if (m_sTempFolderExisted)
+                    {
                     }
                     else
                     {
-                        // The table row is { path, name, offset, size }.
-                        iMimicOffset = int.Parse(asFile[2]);
-                        iMimicSize = int.Parse(asFile[3]);
+                        Directory.Delete(sTempDirectory, true);
                     }
                 }
+                catch
+                {};
             }
-
-            StreamReader reader = new StreamReader(Path.Combine(sTempDirectory, Path.GetFileNameWithoutExtension(sARFile) + ".bin"));
-            reader.BaseStream.Seek(iMimicOffset, SeekOrigin.Begin);
-            this.SetData(reader.BaseStream);
-            reader.Close();
-            // Cleanup failures are swallowed so that a locked temp file cannot hide a decode that
-            // succeeded.
-            try
-            {
-                if (m_sTempFolderExisted)
-                {
-                }
-                else
-                {
-                    Directory.Delete(sTempDirectory, true);
-                }
-            }
-            catch
-            {};
         }
 
         /// <summary>
@@ -161,11 +173,10 @@ namespace MIMIC
                     {
                         if (sLine.Length > 9)
                         {
-                            // Compares three characters starting at column 10 with the first three
-                            // characters of the type name. A line of exactly 10 to 12 characters
-                            // passes the length check but makes Substring throw, and so does a
-                            // type name shorter than 3.
-                            if (sLine.ToUpper().Substring(10, 3).Equals(sObjectTypeName.ToUpper().Substring(0, 3)) == false)
+                            // Compares up to three characters starting at column 10 with the first
+                            // three characters of the type name; a shorter part on either side
+                            // differs from a longer one.
+                            if (string.Compare(sLine.ToUpper(), 10, sObjectTypeName.ToUpper(), 0, 3, StringComparison.Ordinal) != 0)
                             {
                                 reader.Close();
                                 throw new Exception("incompatibleIEDTypes");
@@ -256,6 +267,7 @@ namespace MIMIC
                 proc.Start();
                 // Waits without a timeout; a hung tool blocks this call.
                 proc.WaitForExit();
+                proc.Dispose();
 
                 string sLogFile = Path.Combine(TEMP_FOLDER, Path.GetFileNameWithoutExtension(Path.GetFileName(sARFile)) + ".prj");
                 if (File.Exists(sLogFile))
@@ -760,7 +772,7 @@ namespace MIMIC
 
                         // only add the node to the node-list if it is not a busbar node, because busbar nodes
                         // are not clickable and the user can't select anything from those nodes.
-                        if (sName.Length < 8 || sName.Substring(0, 6) != "Busbar")
+                        if (sName.Length < 6 || sName.Substring(0, 6) != "Busbar")
                         {
                             m_aNodes.Add(node);
                         }
@@ -889,7 +901,16 @@ namespace MIMIC
             // Create the Ground
             Ground ground = new Ground(iPlaceX, iPlaceY, dir);
 
+            // Check if the node is already existing. If not create it.
             bool bNodeFound = false;
+            foreach (object existingNode in m_aNodes)
+            {
+                if (((Node)existingNode).m_sNodeName == sNodeName)
+                {
+                    bNodeFound = true;
+                    break;
+                }
+            }
 
             // create new node and add it to the node-list
             if (!bNodeFound)
@@ -900,10 +921,10 @@ namespace MIMIC
                 node.m_iY = iPlaceY;
                 // Add the Node to the Node-list
                 m_aNodes.Add(node);
-
-                // Add the Ground to the Ground-list
-                m_aGroundSymbols.Add(ground);
             }
+
+            // Add the Ground to the Ground-list
+            m_aGroundSymbols.Add(ground);
         }
     }
 }
