@@ -35,7 +35,7 @@ namespace MIMIC
         private Triangle m_TriangleSymbol = null;
         private ArrayList m_aNodes = null;
         private ArrayList m_aBusbars = null;
-        private bool m_sTempFolderExisted = false;
+        private bool m_bTempFolderExisted = false;
         /// <summary>
         /// Offset handed to NodeFinder; it must be set through SetUpperLeftCoordinate before
         /// SetData(Stream) to take effect.
@@ -126,7 +126,7 @@ namespace MIMIC
                 // succeeded.
                 try
                 {
-                    if (m_sTempFolderExisted)
+                    if (m_bTempFolderExisted)
                     {
                     }
                     else
@@ -238,24 +238,24 @@ namespace MIMIC
         /// </summary>
         private string UnpackARFile(string sARFile, string sAR_EXE)
         {
-            string TEMP_FOLDER = Path.Combine(Path.GetDirectoryName(sARFile), "Temp");
-            if (Directory.Exists(TEMP_FOLDER))
+            string sTempFolder = Path.Combine(Path.GetDirectoryName(sARFile), "Temp");
+            if (Directory.Exists(sTempFolder))
             {
-                m_sTempFolderExisted = true;
+                m_bTempFolderExisted = true;
             }
             else
-                m_sTempFolderExisted = false;
+                m_bTempFolderExisted = false;
 
-            if (!m_sTempFolderExisted)
-                Directory.CreateDirectory(TEMP_FOLDER);
+            if (!m_bTempFolderExisted)
+                Directory.CreateDirectory(sTempFolder);
 
             try
             {
-                File.Copy(sARFile, Path.Combine(TEMP_FOLDER, Path.GetFileName(sARFile)), true);
+                File.Copy(sARFile, Path.Combine(sTempFolder, Path.GetFileName(sARFile)), true);
                 
                 // The tool is copied into the working folder because it is started by bare name,
                 // "ar.exe", with that folder as working directory.
-                File.Copy(sAR_EXE, Path.Combine(TEMP_FOLDER, "AR.EXE"), true);
+                File.Copy(sAR_EXE, Path.Combine(sTempFolder, "AR.EXE"), true);
 
                 Process proc = new Process();
                 string sCommandLine = " x \"" + Path.GetFileName(sARFile) + "\"";
@@ -263,23 +263,23 @@ namespace MIMIC
                 proc.StartInfo.CreateNoWindow = true;
                 proc.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 proc.StartInfo.Arguments = sCommandLine;
-                proc.StartInfo.WorkingDirectory = TEMP_FOLDER;
+                proc.StartInfo.WorkingDirectory = sTempFolder;
                 proc.Start();
                 // Waits without a timeout; a hung tool blocks this call.
                 proc.WaitForExit();
                 proc.Dispose();
 
-                string sLogFile = Path.Combine(TEMP_FOLDER, Path.GetFileNameWithoutExtension(Path.GetFileName(sARFile)) + ".prj");
-                if (File.Exists(sLogFile))
+                string sPrjFile = Path.Combine(sTempFolder, Path.GetFileNameWithoutExtension(Path.GetFileName(sARFile)) + ".prj");
+                if (File.Exists(sPrjFile))
                 {
                     try
                     {
-                        if (m_sTempFolderExisted)
+                        if (m_bTempFolderExisted)
                         {
                         }
                         else
                         {
-                            Directory.Delete(TEMP_FOLDER, true);
+                            Directory.Delete(sTempFolder, true);
                         }
                     }
                     catch
@@ -291,19 +291,19 @@ namespace MIMIC
             {
                 try
                 {
-                    if (m_sTempFolderExisted)
+                    if (m_bTempFolderExisted)
                     {
                     }
                     else
                     {
-                        Directory.Delete(TEMP_FOLDER, true);
+                        Directory.Delete(sTempFolder, true);
                     }
                 }
                 catch
                 {};
                 return "";
             }
-            return TEMP_FOLDER;
+            return sTempFolder;
         }
 
         /// <summary>
@@ -492,37 +492,37 @@ namespace MIMIC
             }
         }
 
-        private void SetObjectData(MIMICObject Object, BinaryReader Reader)
+        private void SetObjectData(MIMICObject oObject, BinaryReader Reader)
         {
-            Object.m_ui16ID = MIMIC_OBJECT_ID;
-            Object.m_byIDMIMIC = Reader.ReadByte();
-            Object.m_byPriority = Reader.ReadByte();
-            Object.m_byObjectType = Reader.ReadByte();
-            Object.m_ui16PlaceX = Reader.ReadUInt16();
-            Object.m_ui16PlaceY = Reader.ReadUInt16();
-            Object.m_byOpenIcon = Reader.ReadByte();
-            Object.m_byCloseIcon = Reader.ReadByte();
-            Object.m_byUndefinedIcon1 = Reader.ReadByte();
-            Object.m_byUndefinedIcon2 = Reader.ReadByte();
-            Object.m_byIDConnect = Reader.ReadByte();
-            Object.m_byOpenLedInd = Reader.ReadByte();
-            Object.m_byCloseLedInd = Reader.ReadByte();
-            Object.m_ui16Reserved = Reader.ReadUInt16();
-            Object.m_ui16Reserved2 = Reader.ReadUInt16();
+            oObject.m_ui16ID = MIMIC_OBJECT_ID;
+            oObject.m_byIDMIMIC = Reader.ReadByte();
+            oObject.m_byPriority = Reader.ReadByte();
+            oObject.m_byObjectType = Reader.ReadByte();
+            oObject.m_ui16PlaceX = Reader.ReadUInt16();
+            oObject.m_ui16PlaceY = Reader.ReadUInt16();
+            oObject.m_byOpenIcon = Reader.ReadByte();
+            oObject.m_byCloseIcon = Reader.ReadByte();
+            oObject.m_byUndefinedIcon1 = Reader.ReadByte();
+            oObject.m_byUndefinedIcon2 = Reader.ReadByte();
+            oObject.m_byIDConnect = Reader.ReadByte();
+            oObject.m_byOpenLedInd = Reader.ReadByte();
+            oObject.m_byCloseLedInd = Reader.ReadByte();
+            oObject.m_ui16Reserved = Reader.ReadUInt16();
+            oObject.m_ui16Reserved2 = Reader.ReadUInt16();
         }
 
 
-        private void SetDynDataObjectData(MIMICDynDataObject Object, BinaryReader Reader)
+        private void SetDynDataObjectData(MIMICDynDataObject oDynDataObject, BinaryReader Reader)
         {
-            Object.m_ui16ID = MIMIC_DYNDATAOBJ_ID;
-            Object.m_byIDMIMIC = Reader.ReadByte();
-            Object.m_byObjectType = Reader.ReadByte();
-            Object.m_ui16PlaceX = Reader.ReadUInt16();
-            Object.m_ui16PlaceY = Reader.ReadUInt16();
-            Object.m_byHeight = Reader.ReadByte();
-            Object.m_byWidth = Reader.ReadByte();
-            Object.m_ui16Reserved = Reader.ReadUInt16();
-            Object.m_ui16Reserved2 = Reader.ReadUInt16();
+            oDynDataObject.m_ui16ID = MIMIC_DYNDATAOBJ_ID;
+            oDynDataObject.m_byIDMIMIC = Reader.ReadByte();
+            oDynDataObject.m_byObjectType = Reader.ReadByte();
+            oDynDataObject.m_ui16PlaceX = Reader.ReadUInt16();
+            oDynDataObject.m_ui16PlaceY = Reader.ReadUInt16();
+            oDynDataObject.m_byHeight = Reader.ReadByte();
+            oDynDataObject.m_byWidth = Reader.ReadByte();
+            oDynDataObject.m_ui16Reserved = Reader.ReadUInt16();
+            oDynDataObject.m_ui16Reserved2 = Reader.ReadUInt16();
         }
 
         private void SetAlarmData(MIMICAlarm Alarm, BinaryReader Reader)
@@ -602,11 +602,11 @@ namespace MIMIC
         {
             for (int iIndex = 0; iIndex < m_aMIMICObjects.Count; iIndex++)
             {
-                MIMICObject Object = ((MIMICObject)(m_aMIMICObjects[iIndex]));
-                byte byOpenIcon = Object.m_byOpenIcon;
-                byte byCloseIcon = Object.m_byCloseIcon;
-                byte byUndefinedIcon1 = Object.m_byUndefinedIcon1;
-                byte byUndefinedIcon2 = Object.m_byUndefinedIcon2;
+                MIMICObject oObject = ((MIMICObject)(m_aMIMICObjects[iIndex]));
+                byte byOpenIcon = oObject.m_byOpenIcon;
+                byte byCloseIcon = oObject.m_byCloseIcon;
+                byte byUndefinedIcon1 = oObject.m_byUndefinedIcon1;
+                byte byUndefinedIcon2 = oObject.m_byUndefinedIcon2;
                 byte byOpenIconHeight = 0, byOpenIconWidth = 0;
                 byte byCloseIconHeight = 0, byCloseIconWidth = 0;
                 byte byUndefinedIcon1Height = 0, byUndefinedIcon1Width = 0;
@@ -672,8 +672,8 @@ namespace MIMIC
                     }
 
                     // check only for on-off icons!
-                    if ((Object.m_byObjectType >= ON_OFF_TYPE_MIN)
-                         && (Object.m_byObjectType <= ON_OFF_TYPE_MAX))
+                    if ((oObject.m_byObjectType >= ON_OFF_TYPE_MIN)
+                         && (oObject.m_byObjectType <= ON_OFF_TYPE_MAX))
                     {
                     }
                     else
