@@ -76,16 +76,14 @@ namespace MIMIC
             string sTempDirectory = this.UnpackARFile(sARFile, sAR_EXE);
             if (sTempDirectory == "")
             {
-                Exception ex = new Exception("Couldn't unpack ar file");
-                throw ex;
+                throw new Exception("Couldn't unpack ar file");
             }
             try
             {
                 this.ReadARFileReferences(Path.Combine(sTempDirectory, Path.GetFileName(sARFile)), sObjectTypeName, ref arFilesTable);
                 if (arFilesTable.Count == 0)
                 {
-                    Exception ex = new Exception("Ar file doesn't contain files");
-                    throw ex;
+                    throw new Exception("Ar file doesn't contain files");
                 }
 
                 // Only the first mimic.bin entry counts; a later duplicate ends the scan.
@@ -135,7 +133,7 @@ namespace MIMIC
                     }
                 }
                 catch
-                {};
+                {}
             }
         }
 
@@ -283,7 +281,7 @@ namespace MIMIC
                         }
                     }
                     catch
-                    {};
+                    {}
                     return "";
                 }
             }
@@ -300,7 +298,7 @@ namespace MIMIC
                     }
                 }
                 catch
-                {};
+                {}
                 return "";
             }
             return sTempFolder;
@@ -442,9 +440,8 @@ namespace MIMIC
             // pixel. The fixed-size decode below depends on that.
             if (Reader.ReadUInt16() != m_Header.GetWallpaperSize())
             {
-                Exception ex = new Exception("Wrong wallpaper size");
-                throw ex;
-            };
+                throw new Exception("Wrong wallpaper size");
+            }
             m_Header.m_ui16Rows = Reader.ReadUInt16();
             // Reads m_ui16WallpaperSize, which is always 2560 because the check above ensures it.
             m_Header.m_aWallpaper = Reader.ReadBytes(m_Header.m_ui16WallpaperSize);
@@ -466,9 +463,8 @@ namespace MIMIC
                     for (int bit = 0; bit < 8; bit++)
                     {
                         byte b = m_Header.m_aWallpaper[y + x * 20];
-                        byte o = (byte)1;
                         b >>= (7 - bit);
-                        b &= o;
+                        b &= 1;
 
                         wallpaper[(y * 8) + bit, x] = b;
                     }
@@ -573,8 +569,7 @@ namespace MIMIC
             {
                 if ((byte)(aIDs[iIndex]) == (byte)(aIDs[iIndex + 1]))
                 {
-                    Exception ex = new Exception("Objects don't have unique IDs");
-                    throw ex;
+                    throw new Exception("Objects don't have unique IDs");
                 }
             }
             aIDs.Clear();
@@ -587,8 +582,7 @@ namespace MIMIC
             {
                 if ((byte)(aIDs[iIndex]) == (byte)(aIDs[iIndex + 1]))
                 {
-                    Exception ex = new Exception("Dyndataobjects don't have unique IDs");
-                    throw ex;
+                    throw new Exception("Dyndataobjects don't have unique IDs");
                 }
             }
         }
@@ -659,16 +653,14 @@ namespace MIMIC
                 if (!bOpenIconFound || !bCloseIconFound || !bUndefinedIcon1Found
                      || !bUndefinedIcon2Found)
                 {
-                    Exception ex = new Exception("Needed icon not found");
-                    throw ex;
+                    throw new Exception("Needed icon not found");
                 }
                 else
                 {
                     if ((byOpenIconHeight != byCloseIconHeight)
                          || (byOpenIconWidth != byCloseIconWidth))
                     {
-                        Exception ex = new Exception("Open and close icons not the same size");
-                        throw ex;
+                        throw new Exception("Open and close icons not the same size");
                     }
 
                     // check only for on-off icons!
@@ -683,8 +675,7 @@ namespace MIMIC
                              || (byOpenIconWidth != byUndefinedIcon1Width)
                              || (byOpenIconWidth != byUndefinedIcon2Width))
                         {
-                            Exception ex = new Exception("Icons not the same size");
-                            throw ex;
+                            throw new Exception("Icons not the same size");
                         }
                     }
                 } // end if !... else ...
@@ -749,16 +740,15 @@ namespace MIMIC
                 {
                     // check if the node has already been created
                     bool bNodeFound = false;
-                    foreach (object existingNode in m_aNodes)
+                    foreach (Node node in m_aNodes)
                     {
-                        Node tmpNode = (Node)existingNode;
                         // Nodes with the same name are shared between objects, but only for names
                         // already present in m_aNodes.
-                        if (tmpNode.m_sNodeName == sName)
+                        if (node.m_sNodeName == sName)
                         {
                             // add already existing node
                             bNodeFound = true;
-                            oObject.m_aNodes.Add(tmpNode);
+                            oObject.m_aNodes.Add(node);
                             break;
                         }
                     } // end foreach (Node node in m_aNodes)
@@ -859,9 +849,8 @@ namespace MIMIC
 
             // Check if the node is already existing. If not create it.
             bool bNodeFound = false;
-            foreach (object existingNode in m_aNodes)
+            foreach (Node node in m_aNodes)
             {
-                Node node = (Node)existingNode;
                 if (node.m_sNodeName == sNodeName)
                 {
                     bNodeFound = true;
@@ -903,9 +892,9 @@ namespace MIMIC
 
             // Check if the node is already existing. If not create it.
             bool bNodeFound = false;
-            foreach (object existingNode in m_aNodes)
+            foreach (Node node in m_aNodes)
             {
-                if (((Node)existingNode).m_sNodeName == sNodeName)
+                if (node.m_sNodeName == sNodeName)
                 {
                     bNodeFound = true;
                     break;
