@@ -346,7 +346,7 @@ namespace MIMIC
                 if ((byObjectType == 1) || (byObjectType == 2) ||
                      ((byObjectType >= 11) && (byObjectType <= 15)) ||
                      ((byObjectType >= 21) && (byObjectType <= 28)) ||
-                     ((byObjectType >= 31) && (byObjectType <= 34)) ||
+                     ((byObjectType >= ON_OFF_TYPE_MIN) && (byObjectType <= ON_OFF_TYPE_MAX)) ||
                      (byObjectType == 41) || (byObjectType == 42))
                 {
                     m_aMIMICObjects.Add(oObject);
